@@ -1,4 +1,3 @@
-using Modbus.Message;
 using System;
 using System.Xml.Serialization;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Text;
 using System.Xml.Serialization;
-using Modbus.Data;
 using System.Windows;
 using System.Windows.Forms;
-using base_message = global::Lang.Lang;
 
 namespace Oblador.BusSens
 {
@@ -306,7 +304,7 @@ namespace Oblador.BusSens
                     // waiting for the user.
                     new System.Threading.Thread(delegate()
                     {
-                        MessageBox.Show(Lang.Lang.outsideBorders, Lang.Lang.errorMessage, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(Lang.outsideBorders, Lang.errorMessage, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }).Start();
                     return false;
                 }
@@ -321,7 +319,7 @@ namespace Oblador.BusSens
                 {
                     new System.Threading.Thread(delegate()
                     {
-                        MessageBox.Show(Lang.Lang.outsideThreshold, Lang.Lang.errorMessage, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(Lang.outsideThreshold, Lang.errorMessage, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }).Start();
                     return false;
                 }
@@ -333,7 +331,7 @@ namespace Oblador.BusSens
                 {
                     new System.Threading.Thread(delegate()
                     {
-                        MessageBox.Show(Lang.Lang.outsideBorders, Lang.Lang.errorMessage, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(Lang.outsideBorders, Lang.errorMessage, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }).Start();
                     return false;
                 }
@@ -349,7 +347,7 @@ namespace Oblador.BusSens
                 {
                     new System.Threading.Thread(delegate()
                     {
-                        MessageBox.Show(Lang.Lang.outsideThreshold, Lang.Lang.errorMessage, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(Lang.outsideThreshold, Lang.errorMessage, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }).Start();
                     return false;
                 }

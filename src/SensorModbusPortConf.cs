@@ -1,7 +1,6 @@
 using System;
 using System.IO.Ports;
 using System.Xml.Serialization;
-using base_message = global::Lang.Lang;
 
 namespace Oblador.BusSens
 {

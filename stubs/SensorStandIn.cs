@@ -8,7 +8,7 @@ namespace Oblador.BusSens.Stubs
     public class SensorStandIn : IModbusMaster
     {
         /// <summary>Сетевой адрес датчика</summary>
-        public byte SlaveId = 1;
+        private const byte SlaveId = 1;
 
         /// <summary>Регистры хранения 0..256</summary>
         public ushort[] Holding = new ushort[257];

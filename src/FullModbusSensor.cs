@@ -81,9 +81,12 @@ namespace Oblador.BusSens
         /// <summary>
         /// Largest power of two that fits in maxCode / adcCode, capped at MaxAdcGainCode. The
         /// division is integer before the log. Example: 100000 / 1000 = 100, log2 ≈ 6.64 → 6.
+        /// A zero code leaves no limit, so it gets MaxAdcGainCode.
         /// </summary>
         public static byte DetectGain(uint adcCode, uint maxCode)
         {
+            if (adcCode == 0)
+                return MaxAdcGainCode;
             int i = (int)Math.Floor(Math.Log(maxCode / adcCode, 2));
             if (i > MaxAdcGainCode)
                 i = (int)MaxAdcGainCode;

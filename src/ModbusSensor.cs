@@ -65,9 +65,8 @@ namespace Oblador.BusSens
         {
             get
             {
-                // Firmware older than the threshold is taken as having no usable WMode register,
-                // and -1 is reported instead.
-                if ((long)LiteFirmVersion < (long)versionTMode)
+                // Firmware older than 01.00.03 has no WMode register, and -1 is reported instead.
+                if ((long)LiteFirmVersion < (long)versionWMode)
                 {
                     return -1;
                 }

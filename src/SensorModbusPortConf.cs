@@ -19,13 +19,13 @@ namespace Oblador.BusSens
         public byte SlaveId;
 
         /// <summary>
-        /// Defaults are index 4 (19200 baud), RTU, even parity and slave 1.
+        /// Defaults are index 5 (19200 baud), RTU, even parity and slave 1.
         /// </summary>
         public static SensorModbusPortConf GetDefault()
         {
             return new SensorModbusPortConf
             {
-                baudRateIndex = 4,
+                baudRateIndex = 5,
                 Mode = ModbusMode.RTU,
                 Parity = ModbusParity.Even,
                 SlaveId = 1
@@ -34,7 +34,7 @@ namespace Oblador.BusSens
 
         public SensorModbusPortConf(ushort register)
         {
-            baudRateIndex = 4;
+            baudRateIndex = 5;
             Mode = ModbusMode.RTU;
             Parity = ModbusParity.Even;
             SlaveId = 1;

@@ -45,6 +45,7 @@ namespace Tests
             Assert.Equal(8, adc.GetGain());
             Assert.Equal(6, FullModBusSensor.DetectGain(1000, 100000));
             Assert.Equal(FullModBusSensor.MaxAdcGainCode, FullModBusSensor.DetectGain(1, 1000000));
+            Assert.Equal(FullModBusSensor.MaxAdcGainCode, FullModBusSensor.DetectGain(0, 1000000));
 
             ModbusSensor sensor = new ModbusSensor { PChSetup = 0xFFFF, TChSetup = 0 };
             sensor.PFilter = 1;
@@ -72,6 +73,7 @@ namespace Tests
 
             ModbusSensor sensor = new ModbusSensor { ModbusPortConf = conf, SlaveId = 5 };
             Assert.Equal(0x0D05, sensor.ModbusPortConf.Register);
+            Assert.Equal(19200, SensorModbusPortConf.GetDefault().BaudRate);
         }
 
         [Fact]
@@ -94,6 +96,8 @@ namespace Tests
             sensor.OutputUnit = PressureUnit.MPa;
             sensor.ZeroShift = 0.125f;
             sensor.SlaveId = 9;
+            sensor.FirmVersion = (1 << 24) + 5;
+            sensor.WMode = 3;
             XmlSerializer xml = new XmlSerializer(typeof(FullModBusSensor));
             StringWriter text = new StringWriter();
             xml.Serialize(text, sensor);
@@ -103,6 +107,7 @@ namespace Tests
             Assert.Equal(PressureUnit.MPa, read.OutputUnit);
             Assert.Equal(0.125f, read.ZeroShift);
             Assert.Equal(9, read.SlaveId);
+            Assert.Equal(3, read.WMode);
         }
     }
 }

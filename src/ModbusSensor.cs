@@ -1,7 +1,5 @@
 using System;
-using System.Text;
 using System.Xml.Serialization;
-using System.Windows;
 using System.Windows.Forms;
 
 namespace Oblador.BusSens

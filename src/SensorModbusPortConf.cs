@@ -153,7 +153,5 @@ namespace Oblador.BusSens
             // throws on null or on another type.
             return Register == ((SensorModbusPortConf)obj).Register;
         }
-
-        public delegate TResult Func<T, TResult>(T arg);
     }
 }

@@ -19,12 +19,11 @@ namespace Oblador.BusSens
             // sign; buff[2] and buff[1] hold four fractional BCD digits, tenths first; buff[0] low
             // nibble is a power of ten offset by 8. Example: {0x09, 0x00, 0x50, 0x01} gives 1.5000
             // × 10^(9−8) = 15.
-            double d = 0;
-            d = buff[3] & 0x0f;
-            d += (double)(buff[2] >> 4) * 0.1;
-            d += (double)(buff[2] & 0x0f) * 0.01;
-            d += (double)(buff[1] >> 4) * 0.001;
-            d += (double)(buff[1] & 0x0f) * 0.0001;
+            double d = buff[3] & 0x0f;
+            d += (buff[2] >> 4) * 0.1;
+            d += (buff[2] & 0x0f) * 0.01;
+            d += (buff[1] >> 4) * 0.001;
+            d += (buff[1] & 0x0f) * 0.0001;
             // Stored exponent 8 means ×10^0; values below 8 divide, above multiply.
             int i = (buff[0] & 0x0f) - 8;
             if (i < 0)

@@ -38,7 +38,7 @@ namespace Oblador.BusSens
             if (TMode)
             {
                 CoefficientsT = new float[3];
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < CoefficientsT.Length; i++)
                     CoefficientsT[i] = float.NaN;
             }
             PreasureAdc = new Adc(AdcMode.Unipolar, 0, AdcFilter.None);
@@ -89,7 +89,7 @@ namespace Oblador.BusSens
                 return MaxAdcGainCode;
             int i = (int)Math.Floor(Math.Log(maxCode / adcCode, 2));
             if (i > MaxAdcGainCode)
-                i = (int)MaxAdcGainCode;
+                i = MaxAdcGainCode;
             return (byte)i;
         }
 

@@ -1,4 +1,3 @@
-using System;
 using System.Xml;
 namespace Oblador.BusSens
 {
@@ -114,7 +113,7 @@ namespace Oblador.BusSens
                     {
                         // Only the exact value "en" selects English; any other value selects
                         // Russian.
-                        if (Convert.ToString(node.Attributes.GetNamedItem("value").Value).Equals("en"))
+                        if (node.Attributes.GetNamedItem("value").Value.Equals("en"))
                             language = 1;
                         else
                             language = 0;

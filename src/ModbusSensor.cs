@@ -57,14 +57,14 @@ namespace Oblador.BusSens
         public ushort WMode { get; set; }
 
         [Register(252), XmlIgnore]
-        public ushort Password { get { return (ushort)0x2131; } }
+        public ushort Password { get { return 0x2131; } }
 
         public int WModeInt32
         {
             get
             {
                 // Firmware older than 01.00.03 has no WMode register, and -1 is reported instead.
-                if ((long)LiteFirmVersion < (long)versionWMode)
+                if (LiteFirmVersion < versionWMode)
                 {
                     return -1;
                 }
@@ -102,7 +102,7 @@ namespace Oblador.BusSens
         /// </summary>
         public uint LiteFirmVersion //делим версию на лите и серьезную (первый байт - серьезная, осталось - лите)
         {
-            get { return firmVersion & (uint)0xff000fff; }
+            get { return firmVersion & 0xff000fff; }
         }
 
         [Register(255), XmlIgnore]

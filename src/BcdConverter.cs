@@ -69,13 +69,13 @@ namespace Oblador.BusSens
             // move to indexes 8–9.
             str = '0' + str;
             byte[] res = new byte[4];
-            string a = "";
+            string reversedPairs = "";
             // Takes digit pairs from last to first so the highest pair lands in res[3]. Example:
             // "015000" → "005001" → res[1]=0x00, res[2]=0x50, res[3]=0x01.
             for (int i = 2; i >= 0; i--)
-                a += str.Substring(2 * i, 2);
+                reversedPairs += str.Substring(2 * i, 2);
             for (int i = 1; i < 4; i++)
-                res[i] = Convert.ToByte(a.Substring(2 * (i - 1), 2), 16);
+                res[i] = Convert.ToByte(reversedPairs.Substring(2 * (i - 1), 2), 16);
             // Zero is stored with exponent 8, that is ×10^0.
             if (orig == 0)
                 res[0] = 0x08;

@@ -306,13 +306,13 @@ namespace Oblador.BusSens
                     return false;
                 }
                 ReadMeasurementsP(master);
-                double temp = UnitConverter.Convert(OutputUnit, Range.Unit, CurrentPreasure, Range);
-                double zeroSpanMinus = ZeroRange / 100;
+                double reading = UnitConverter.Convert(OutputUnit, Range.Unit, CurrentPreasure, Range);
+                double zeroSpanFraction = ZeroRange / 100;
                 // Takes out the old shift to get the raw reading, then sets the shift so the
                 // reading becomes pressure. For example, reading 2.5 with old shift 0.5 and
                 // reference 1 gives 1 - 2.0 = -1.
-                ZeroShift = pressure - (float)(temp - ZeroShift);
-                if (ZeroShift > -Range.Span*zeroSpanMinus || ZeroShift < Range.Span*zeroSpanMinus)
+                ZeroShift = pressure - (float)(reading - ZeroShift);
+                if (ZeroShift > -Range.Span*zeroSpanFraction || ZeroShift < Range.Span*zeroSpanFraction)
                 {
                     new System.Threading.Thread(delegate()
                     {
@@ -333,14 +333,14 @@ namespace Oblador.BusSens
                     return false;
                 }
                 ReadMeasurementsP(master);
-                double temp = UnitConverter.Convert(OutputUnit, Range.Unit, CurrentPreasure, Range);
+                double reading = UnitConverter.Convert(OutputUnit, Range.Unit, CurrentPreasure, Range);
                 // ZeroRange is a percent of span. For example, 5 with span 100 allows a shift of
                 // up to ±5.
-                double zeroSpanMinus = ZeroRange / 100;
-                // The shift is measured in range units, because temp is converted from OutputUnit
-                // to Range.Unit.
-                ZeroShift = pressure - (float)(temp - ZeroShift);
-                if (ZeroShift < -Range.Span*zeroSpanMinus || ZeroShift > Range.Span*zeroSpanMinus)
+                double zeroSpanFraction = ZeroRange / 100;
+                // The shift is measured in range units, because reading is converted from
+                // OutputUnit to Range.Unit.
+                ZeroShift = pressure - (float)(reading - ZeroShift);
+                if (ZeroShift < -Range.Span*zeroSpanFraction || ZeroShift > Range.Span*zeroSpanFraction)
                 {
                     new System.Threading.Thread(delegate()
                     {

@@ -24,22 +24,22 @@ namespace Oblador.BusSens
 			// Sets the shared Lang.Language before any names are read, so it also affects every
 			// later Lang lookup.
 			Lang.Language = language;
-			var c = Enum.GetValues(typeof(T));
-			TextItem<T>[] l = new TextItem<T>[c.Length];
-			for (int i = 0; i < c.Length; i++)
+			var values = Enum.GetValues(typeof(T));
+			TextItem<T>[] items = new TextItem<T>[values.Length];
+			for (int i = 0; i < values.Length; i++)
 			{
-				l[i] = new TextItem<T>();
-				l[i].Value = (T)c.GetValue(i);
+				items[i] = new TextItem<T>();
+				items[i].Value = (T)values.GetValue(i);
 				if (language < 0)
 				{
-					l[i].Name = GetDescription(l[i].Value);
+					items[i].Name = GetDescription(items[i].Value);
 				}
 				else
 				{
-					l[i].Name = GetDescriptionLang(l[i].Value);
+					items[i].Name = GetDescriptionLang(items[i].Value);
 				}
 			}
-			return l;
+			return items;
 		}
 
 		/// <summary>
@@ -55,9 +55,9 @@ namespace Oblador.BusSens
 		{
 			Type type = value.GetType();
 			String name = value.ToString();
-			var m = type.GetField(name);
-			var attr = (System.ComponentModel.DescriptionAttribute[])m.GetCustomAttributes(
-				typeof(System.ComponentModel.DescriptionAttribute), false);
+			var field = type.GetField(name);
+			var attr = (DescriptionAttribute[])field.GetCustomAttributes(
+				typeof(DescriptionAttribute), false);
 			// Falls back to the member name when no Description is present.
 			if (attr.Length == 0)
 			{
@@ -72,8 +72,7 @@ namespace Oblador.BusSens
 		/// </summary>
 		public static String GetDescriptionLang(object value)
 		{
-			var n = typeof(T).Name;
-			switch (n)
+			switch (typeof(T).Name)
 			{
 				case "ModbusParity":
 					switch ((ModbusParity)value)

@@ -117,7 +117,7 @@ namespace Oblador.BusSens
             set { Range.Down = BcdConverter.FromBcd(value); }
         }
 
-        [Register(034), XmlIgnore]
+        [Register(34), XmlIgnore]
         public uint RangeTDown
         {
             get { return BcdConverter.ToBcd(RangeT.Down); }
@@ -130,7 +130,7 @@ namespace Oblador.BusSens
             get { return BcdConverter.ToBcd(Range.Up); }
             set { Range.Up = BcdConverter.FromBcd(value); }
         }
-        [Register(036), XmlIgnore]
+        [Register(36), XmlIgnore]
         public uint RangeTUp
         {
             get { return BcdConverter.ToBcd(RangeT.Up); }
